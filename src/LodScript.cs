@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class LodScript : MonoBehaviour
+{
+    // The model's meshes, from near to far.
+    public Mesh[] Lods;
+}
