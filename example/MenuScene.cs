@@ -17,20 +17,15 @@ public static class MenuScene
     public static MenuScript Load()
     {
         foreach (var transform in Object.FindObjectsOfType<Transform>(true))
-        {
             if (!transform.parent) Object.Destroy(transform.gameObject);
-        }
         SceneManager.LoadScene("Menu");
         var controller = new RuntimeAnimatorController
         {
-            name = "Player",
             states = new[] { "Idle", "Emoji" },
             animationClips = new[] { new AnimationClip { name = "Idle", length = 2 }, new AnimationClip { name = "EmotePlaceholder", length = 1 } }
         };
         for (int i = 0; i < Emotes.Length; i++)
-        {
             Resources.Add("E_" + Emotes[i], new AnimationClip { name = "E_" + Emotes[i], length = 1 + i });
-        }
         for (int i = 0; i < 18; i++)
         {
             var player = new GameObject("MPlayer" + i);
@@ -44,9 +39,7 @@ public static class MenuScene
 
         var menu = new GameObject("Menu").AddComponent<MenuScript>();
         foreach (var panel in new[] { "Main", "DailyReward", "GetMore", "Options", "Shop" })
-        {
             Child(menu.gameObject, panel);
-        }
         menu.MenuName = new GameObject("MenuName").AddComponent<Text>();
         menu.InstagramAlert = Inactive("GetMoreAlert");
         menu.RewardAlert = Inactive("RewardAlert");
@@ -62,16 +55,13 @@ public static class MenuScene
         emojitems.names = Emotes;
         var fields = new Dictionary<string, object>
         {
-            ["logo"] = new GameObject("Logo"), ["ItemShowPos"] = itemShowPos.transform, ["clothItems"] = clothItems, ["emojitems"] = emojitems,
-            ["LoadMapPanel"] = EngineHost.Asset(new GameObject("LoadMapPanel")),
-            ["DisconnectedPanel"] = EngineHost.Asset(new GameObject("DisconnectedPanel")),
-            ["BreadInfectionPanel"] = EngineHost.Asset(new GameObject("BreadInfectionPanel")),
+            ["logo"] = new GameObject("Logo"), ["ItemShowPos"] = itemShowPos.transform, ["clothItems"] = clothItems, ["emojitems"] = emojitems
         };
+        foreach (var prefab in new[] { "LoadMapPanel", "DisconnectedPanel", "BreadInfectionPanel" })
+            fields[prefab] = EngineHost.Asset(new GameObject(prefab));
         foreach (var field in Inspector) fields[field.Key] = field.Value;
         foreach (var field in fields)
-        {
             typeof(MenuScript).GetField(field.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(menu, field.Value);
-        }
         menu.SendMessage("Awake");
         return menu;
     }
@@ -82,9 +72,7 @@ public static class MenuScene
         var child = new GameObject(name);
         child.transform.parent = parent.transform;
         for (int i = 0; i < count; i++)
-        {
             Child(child, name + i).SetActive(i == 0);
-        }
         return child;
     }
 

@@ -1,5 +1,6 @@
 // Plays Unity's part for the menu: loads its scene, runs frames and turns typed lines into clicks.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -38,26 +39,18 @@ static void Click(MenuScript menu, string[] words)
     var args = words[1..];
     var member = type?.GetMember(name, BindingFlags.Public | (dot < 0 ? BindingFlags.Instance : BindingFlags.Static))
         .FirstOrDefault(m => !(m is MethodInfo method) || method.GetParameters().Length == args.Length);
-    switch (member)
+    if (member is MethodInfo method)
     {
-        case MethodInfo method:
-            var result = method.Invoke(target, method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray());
-            if (method.ReturnType != typeof(void)) Console.WriteLine(words[0] + " = " + result);
-            break;
-        case FieldInfo field when args.Length == 1:
-            field.SetValue(target, Convert(args[0], field.FieldType));
-            if (target != null) MenuScene.Inspector[name] = field.GetValue(target);
-            break;
-        case FieldInfo field:
-            Console.WriteLine(words[0] + " = " + field.GetValue(target));
-            break;
-        case PropertyInfo property:
-            Console.WriteLine(words[0] + " = " + property.GetValue(target));
-            break;
-        default:
-            Console.WriteLine("Nothing is named " + words[0]);
-            break;
+        var result = method.Invoke(target, method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray());
+        if (method.ReturnType != typeof(void)) Console.WriteLine(string.Join(" ", words) + " = " + result);
     }
+    else if (member is FieldInfo field && args.Length == 1)
+    {
+        field.SetValue(target, Convert(args[0], field.FieldType));
+        if (target != null) MenuScene.Inspector[name] = field.GetValue(target);
+    }
+    else if (member != null) Console.WriteLine(string.Join(" ", words) + " = " + ((dynamic)member).GetValue(target));
+    else Console.WriteLine("Nothing is named " + words[0]);
 }
 
 static object Convert(string text, Type type) =>
@@ -66,33 +59,22 @@ static object Convert(string text, Type type) =>
 // One line of what the screen shows.
 static string Describe(MenuScript menu)
 {
-    var shown = new System.Collections.Generic.List<string> { menu.MenuName.text };
-    shown.Add("panel " + Names(menu.transform));
-    foreach (var alert in new[] { menu.InstagramAlert, menu.RewardAlert, menu.FriendAlert })
-        if (alert.activeSelf) shown.Add(alert.name + " up");
+    var shown = new List<string> { menu.MenuName.text, "panel " + Names(menu.transform) };
+    shown.AddRange(new[] { menu.InstagramAlert, menu.RewardAlert, menu.FriendAlert }.Where(alert => alert.activeSelf).Select(alert => alert.name + " up"));
     var character = menu.CurrentCharacter;
-    if (character && character.activeSelf)
+    if (character.activeSelf)
     {
-        var animator = character.GetComponent<Animator>();
-        var emote = animator.runtimeAnimatorController is AnimatorOverrideController ? " playing " + animator.runtimeAnimatorController.animationClips[1].name : "";
-        shown.Add($"{character.name} hat {Names(character.transform.Find("Hats"))} skin {Names(character.transform.Find("Skins"))}{emote}"
+        var controller = character.GetComponent<Animator>().runtimeAnimatorController;
+        shown.Add($"{character.name} hat {Names(character.transform.Find("Hats"))} skin {Names(character.transform.Find("Skins"))}"
+            + (controller is AnimatorOverrideController ? " playing " + controller.animationClips[1].name : "")
             + $" at {character.transform.position} turned {character.transform.rotation.eulerAngles.y:F1}");
     }
-    var itemShowPos = (Transform)typeof(MenuScript).GetField("ItemShowPos", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu);
-    if (itemShowPos.gameObject.activeSelf)
-    {
-        foreach (Transform slot in itemShowPos)
-            foreach (Transform item in slot)
-            {
-                var lod = item.GetComponent<LodScript>();
-                var mesh = item.GetComponent<MeshFilter>()?.sharedMesh ?? item.GetComponent<SkinnedMeshRenderer>().sharedMesh;
-                shown.Add($"shop {item.name} in {slot.name} with {mesh.name}{(lod.enabled ? "" : ", LOD off")}{(itemShowPos.GetComponent<Animator>().enabled ? ", spinning" : ", still")}");
-            }
-    }
-    foreach (var popup in Object.FindObjectsOfType<ErrorPopUp>()) shown.Add("popup \"" + popup.message.Replace("\n", " ") + "\"");
-    foreach (var panel in Object.FindObjectsOfType<Transform>()) if (!panel.parent && panel.name.Contains("Panel")) shown.Add(panel.name + " open");
-    shown.Add($"quality {QualitySettings.GetQualityLevel()} at {Screen.width}x{Screen.height}");
-    shown.Add("scene " + SceneManager.GetActiveScene().name);
+    foreach (var item in Object.FindObjectsOfType<LodScript>())
+        shown.Add($"shop {item.name} in {item.transform.parent.name} with {(item.GetComponent<MeshFilter>()?.sharedMesh ?? item.GetComponent<SkinnedMeshRenderer>().sharedMesh).name}"
+            + (item.transform.parent.parent.GetComponent<Animator>().enabled ? ", spinning" : ", still"));
+    shown.AddRange(Object.FindObjectsOfType<ErrorPopUp>().Select(popup => "popup \"" + popup.message.Replace("\n", " ") + "\""));
+    shown.AddRange(Object.FindObjectsOfType<Transform>().Where(t => !t.parent && t.name.Contains("Panel")).Select(panel => panel.name + " open"));
+    shown.Add($"quality {QualitySettings.GetQualityLevel()} at {Screen.width}x{Screen.height}; scene {SceneManager.GetActiveScene().name}");
     return string.Join("; ", shown);
 }
 

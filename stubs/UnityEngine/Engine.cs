@@ -46,10 +46,7 @@ namespace UnityEngine
         }
     }
 
-    public struct Resolution
-    {
-        public int width, height;
-    }
+    public struct Resolution { public int width, height; }
 
     public static class Screen
     {
@@ -66,10 +63,7 @@ namespace UnityEngine
         }
     }
 
-    public static class SleepTimeout
-    {
-        public const int NeverSleep = -1, SystemSetting = -2;
-    }
+    public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
 
     public enum CursorLockMode { None, Locked, Confined }
 
@@ -144,10 +138,8 @@ namespace UnityEngine
             a.w * b.z + a.x * b.y - a.y * b.x + a.z * b.w,
             a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
 
-        public Vector3 eulerAngles => new Vector3(
-            Degrees(Math.Asin(Math.Clamp(2 * (w * x - y * z), -1, 1))),
-            Degrees(Math.Atan2(2 * (w * y + x * z), 1 - 2 * (x * x + y * y))),
-            Degrees(Math.Atan2(2 * (w * z + x * y), 1 - 2 * (x * x + z * z))));
+        public Vector3 eulerAngles => new Vector3(Degrees(Math.Asin(Math.Clamp(2 * (w * x - y * z), -1, 1))),
+            Degrees(Math.Atan2(2 * (w * y + x * z), 1 - 2 * (x * x + y * y))), Degrees(Math.Atan2(2 * (w * z + x * y), 1 - 2 * (x * x + z * z))));
 
         static float Degrees(double radians) => (float)((radians * 180 / Math.PI + 360) % 360);
     }
@@ -156,20 +148,11 @@ namespace UnityEngine
 
     public class Mesh : Object { }
 
-    public class MeshFilter : Component
-    {
-        public Mesh sharedMesh;
-    }
+    public class MeshFilter : Component { public Mesh sharedMesh; }
 
-    public class SkinnedMeshRenderer : Component
-    {
-        public Mesh sharedMesh;
-    }
+    public class SkinnedMeshRenderer : Component { public Mesh sharedMesh; }
 
-    public class AnimationClip : Object
-    {
-        public float length;
-    }
+    public class AnimationClip : Object { public float length; }
 
     // The states of the controller's machine, each playing the clip at the same index; the first
     // state is the one it rests in.
@@ -183,7 +166,6 @@ namespace UnityEngine
     {
         public AnimatorOverrideController(RuntimeAnimatorController controller)
         {
-            name = controller.name;
             states = controller.states;
             animationClips = (AnimationClip[])controller.animationClips.Clone();
         }
@@ -233,18 +215,12 @@ namespace UnityEngine
 
 namespace UnityEngine.UI
 {
-    public class Text : MonoBehaviour
-    {
-        public string text;
-    }
+    public class Text : MonoBehaviour { public string text; }
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name;
-    }
+    public struct Scene { public string name; }
 
     // Only the menu scene is in this project: another scene asked for is recorded as the active one.
     public static class SceneManager

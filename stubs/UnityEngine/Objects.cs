@@ -7,7 +7,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    [System.AttributeUsage(System.AttributeTargets.Field)]
     public class SerializeFieldAttribute : System.Attribute { }
 
     public class Object
@@ -17,8 +16,6 @@ namespace UnityEngine
 
         // A destroyed or missing object tests false.
         public static implicit operator bool(Object obj) => !ReferenceEquals(obj, null) && obj.alive;
-
-        public override string ToString() => name;
 
         public static void Destroy(Object obj)
         {
@@ -33,16 +30,11 @@ namespace UnityEngine
             }
         }
 
-        public static GameObject Instantiate(GameObject original, Transform parent = null)
-        {
-            var copy = Copy(original, parent);
-            copy.name += "(Clone)";
-            return copy;
-        }
+        public static GameObject Instantiate(GameObject original, Transform parent = null) => Copy(original, parent, "(Clone)");
 
-        static GameObject Copy(GameObject original, Transform parent)
+        static GameObject Copy(GameObject original, Transform parent, string suffix = "")
         {
-            var copy = new GameObject(original.name) { active = original.active };
+            var copy = new GameObject(original.name + suffix) { active = original.active };
             copy.transform.parent = parent;
             copy.transform.position = original.transform.position;
             copy.transform.rotation = original.transform.rotation;
@@ -60,10 +52,7 @@ namespace UnityEngine
             GameObject.scene.Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToArray();
     }
 
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject, new() => new T();
-    }
+    public class ScriptableObject : Object { public static T CreateInstance<T>() where T : ScriptableObject, new() => new T(); }
 
     public class GameObject : Object
     {
@@ -137,10 +126,7 @@ namespace UnityEngine
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
     }
 
-    public class Behaviour : Component
-    {
-        public bool enabled = true;
-    }
+    public class Behaviour : Component { public bool enabled = true; }
 
     public class MonoBehaviour : Behaviour
     {
@@ -159,23 +145,14 @@ namespace UnityEngine
             GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(this, null);
     }
 
-    public class WaitForSeconds
+    public class WaitForSeconds(float seconds)
     {
-        internal float seconds;
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
+        internal float seconds = seconds;
     }
 
-    public class Coroutine
+    public class Coroutine(MonoBehaviour owner, IEnumerator routine)
     {
-        MonoBehaviour owner;
-        IEnumerator routine;
         internal float resumeAt;
-
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            this.owner = owner;
-            this.routine = routine;
-        }
 
         // Runs to the next yield; false once the routine or its behaviour has ended.
         internal bool Step()
