@@ -67,7 +67,7 @@ public class MenuScript : MonoBehaviour
         CurrentCharacter.transform.position = Vector3.zero;
         CurrentCharacter.transform.rotation = Quaternion.Euler(0, 137.5f, 0);
 
-        aoc = new AnimatorOverrideController(itstorture.runtimeAnimatorController);
+        aoc = new AnimatorOverrideController(RealController);
 
         myclip = Resources.Load<AnimationClip>("E_" + emojitems.names[id]);
         //key: an existing clip in current controller, value: new clip

@@ -162,10 +162,14 @@ namespace UnityEngine
         public AnimationClip[] animationClips;
     }
 
+    // Wraps a controller, and plays nothing once that controller is destroyed.
     public class AnimatorOverrideController : RuntimeAnimatorController
     {
+        internal RuntimeAnimatorController runtimeAnimatorController;
+
         public AnimatorOverrideController(RuntimeAnimatorController controller)
         {
+            runtimeAnimatorController = controller;
             states = controller.states;
             animationClips = (AnimationClip[])controller.animationClips.Clone();
         }
@@ -196,7 +200,7 @@ namespace UnityEngine
         public void SetTrigger(string name)
         {
             var index = Array.IndexOf(controller.states, name);
-            if (index < 0) return;
+            if (index < 0 || controller is AnimatorOverrideController { runtimeAnimatorController: var source } && !source) return;
             state = name;
             stateEnd = Time.time + controller.animationClips[index].length;
         }
