@@ -34,7 +34,7 @@ public class MenuScript : MonoBehaviour
     [SerializeField] AnimationClip myclip;
     AnimatorOverrideController aoc;
     RuntimeAnimatorController RealController;
-    Coroutine offemojic;
+    Coroutine offEmojiCoroutine;
     [SerializeField]
     GameObject logo;
     public string firstMenu = "Main";
@@ -50,16 +50,16 @@ public class MenuScript : MonoBehaviour
         // An emote is running while RealController is set. The controller captured here is
         // restored when the emote ends. Starting a new emote mid-play discards the previous
         // override and its watcher coroutine first, so only one override exists at a time.
-        Animator itstorture = CurrentCharacter.GetComponent<Animator>();
+        Animator animator = CurrentCharacter.GetComponent<Animator>();
         if (!RealController)
         {
-            RealController = itstorture.runtimeAnimatorController;
+            RealController = animator.runtimeAnimatorController;
         }
         else
         {
             Destroy(aoc);
             Resources.UnloadUnusedAssets();
-            StopCoroutine(offemojic);
+            StopCoroutine(offEmojiCoroutine);
 
         }
         // Snap to the preview pose at once. Update's lerp toward the origin is off while
@@ -78,18 +78,18 @@ public class MenuScript : MonoBehaviour
         overrides.Add(new KeyValuePair<AnimationClip, AnimationClip>(aoc.animationClips[1], myclip));
 
         aoc.ApplyOverrides(overrides);
-        itstorture.runtimeAnimatorController = aoc;
+        animator.runtimeAnimatorController = aoc;
         // The watcher is stored so that a later ShowAnimation call can stop it before it restores
         // a stale controller.
-        offemojic = StartCoroutine(OffEmojiW(itstorture, CurrentCharacter));
-        itstorture.SetTrigger("Emoji");
+        offEmojiCoroutine = StartCoroutine(OffEmojiWait(animator, CurrentCharacter));
+        animator.SetTrigger("Emoji");
 
     }
     /// <summary>
     /// Restores the original controller once the base layer leaves the "Emoji" state, then clears
     /// RealController. This also gives position control back to Update.
     /// </summary>
-    IEnumerator OffEmojiW(Animator animator, GameObject character)
+    IEnumerator OffEmojiWait(Animator animator, GameObject character)
     {
         // The initial delay gives the "Emoji" trigger time to move the animator into that state.
         // Without it, the first check could see the old state and end the emote at once.
