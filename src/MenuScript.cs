@@ -163,7 +163,7 @@ public class MenuScript : MonoBehaviour
 
         string targetTime = System.DateTime.Today.ToString("O");
 
-        bool todayaskmonth2 = false;
+        bool launchedBefore = false;
         if (!SaveSystem.HasKey("StartTime"))
         {
             SaveSystem.SetString("StartTime", targetTime);
@@ -172,7 +172,7 @@ public class MenuScript : MonoBehaviour
         {
             // StartTime already existed, so this is not the first launch. The lbCheck step below
             // reads this flag.
-            todayaskmonth2 = true;
+            launchedBefore = true;
         }
         if (SaveSystem.HasKey("StartTime"))
         {
@@ -186,16 +186,11 @@ public class MenuScript : MonoBehaviour
                 Debug.LogError("Time Parse Error");
                 parsedDate = System.DateTime.Today;
             }
-            System.DateTime playerLastClaimTime;
-            playerLastClaimTime = parsedDate;
-
-            System.DateTime acturalTime;
-            var playerAdjucmentTime = System.DateTime.Now;
             // debugTime shifts "now" by whole hours. For example, 48 moves the clock two days
             // ahead and grants two days' worth of elapsed time.
-            acturalTime = playerAdjucmentTime.AddHours(new System.TimeSpan(debugTime,0,0).TotalHours);
+            System.DateTime actualTime = System.DateTime.Now.AddHours(debugTime);
 
-            System.TimeSpan timeDiff = acturalTime - playerLastClaimTime;
+            System.TimeSpan timeDiff = actualTime - parsedDate;
             Debug.Log(" Last claim was " + (long)timeDiff.TotalHours + " hours ago.");
             // Whole days elapsed, using the absolute value so a clock set backwards also counts.
             // For example, 30 hours gives 1 and 47 hours gives 1. Any elapsed count of 1 or more
@@ -256,7 +251,7 @@ public class MenuScript : MonoBehaviour
         if (!PlayerPrefs.HasKey("lbCheck"))
         {
             PlayerPrefs.SetInt("lbCheck", 1);
-            if (todayaskmonth2)
+            if (launchedBefore)
             {
                 QualitySettings.SetQualityLevel(QualitySettings.GetQualityLevel() + 1, true);
             }
