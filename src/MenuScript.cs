@@ -520,22 +520,22 @@ public class MenuScript : MonoBehaviour
         // The preview is placed under the child at index, so ItemShowPos needs at least index+1
         // children.
         var itemObj = Instantiate(pref, ItemShowPos.GetChild(index));
-        var lodscri = itemObj.GetComponentInChildren<LodScript>();
-        if (lodscri)
+        var lodScript = itemObj.GetComponentInChildren<LodScript>();
+        if (lodScript)
         {
             // LOD switching is turned off and the first mesh in Lods is forced, so the close-up
             // always shows one fixed mesh.
-            lodscri.enabled = false;
-            var smr = lodscri.GetComponent<SkinnedMeshRenderer>();
+            lodScript.enabled = false;
+            var smr = lodScript.GetComponent<SkinnedMeshRenderer>();
             if (smr) {
                 
-                smr.sharedMesh = lodscri.Lods[0];
+                smr.sharedMesh = lodScript.Lods[0];
 
             } 
             else
             {
-                var lodmf = lodscri.GetComponent<MeshFilter>();
-                lodmf.sharedMesh = lodscri.Lods[0];
+                var lodmf = lodScript.GetComponent<MeshFilter>();
+                lodmf.sharedMesh = lodScript.Lods[0];
             }
             
         }
